@@ -82,7 +82,6 @@ namespace SurfSculptX
 
                     foreach (Entity e in entList)
                     {
-                        e.Erase();
                         e.Dispose();
                     }
                 }
@@ -90,7 +89,10 @@ namespace SurfSculptX
                 {
                     // Any failure, including a set that encloses no space, ends the command
                     // silently; the transaction is then disposed without commit, so nothing is
-                    // added.
+                    // added, and the new solid and the clones are released.
+                    solido.Dispose();
+                    foreach (Entity e in entList)
+                        e.Dispose();
                     return;
                 }
                 finally

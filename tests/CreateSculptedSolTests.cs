@@ -19,7 +19,7 @@ namespace SurfSculptX.Tests
             Solid3d solid = Assert.IsType<Solid3d>(Assert.Single(doc.Database.ModelSpace.Entities.Except(picked)));
             Assert.Equal("RED", solid.Color);
             Assert.Equal(new[] { "PLANESURFACE", "NURBSURFACE", "3DSOLID" }, solid.Bodies.Select(b => b.Type));
-            Assert.All(solid.Bodies, b => Assert.True(b.IsErased && !picked.Contains(b)));
+            Assert.All(solid.Bodies, b => Assert.True(b.IsDisposed && !picked.Contains(b)));
             Assert.All(picked, e => Assert.False(e.IsErased));
         }
 

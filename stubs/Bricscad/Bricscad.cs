@@ -34,10 +34,11 @@ namespace Teigha.DatabaseServices
     {
         public string Type => type;
         public string Color;
-        public bool IsErased;
+        public bool IsErased, IsDisposed;
+        internal bool InDatabase;
         public object Clone() => new Entity(type);
-        public void Erase() => IsErased = true;
-        public void Dispose() { }
+        public void Erase() => IsErased = InDatabase ? true : throw new InvalidOperationException("Not in a database");
+        public void Dispose() => IsDisposed = true;
         public void SetDatabaseDefaults(Database db) => Color = "BYLAYER";
     }
 
@@ -56,7 +57,7 @@ namespace Teigha.DatabaseServices
     {
         public const string ModelSpace = "*Model_Space";
         public readonly List<Entity> Entities = [];
-        public ObjectId AppendEntity(Entity entity) { Entities.Add(entity); return new(entity); }
+        public ObjectId AppendEntity(Entity entity) { entity.InDatabase = true; Entities.Add(entity); return new(entity); }
     }
 
     public class Database
